@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.ComponentModel;
+using System.Configuration;
 
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Speech.Synthesis;
@@ -91,14 +92,14 @@ namespace RealtimeStockReader
             set { personalWinPercent = value; NotifyPropertyChanged("PersonalWinPercent"); }
         }
         
-        static string chartDomain = "http://ichart.yahoo.com/t?s=";
+        static string chartDomain = ConfigurationManager.AppSettings["ChartAddress"];
         public string ChartDomain
         {
             get { return chartDomain + Symbol + "&" + DateTime.Now.Ticks.ToString(); }
         }
        
         static string requestedFields = "&f=snd1t1l1baohgpcc1va2mwerr1qdyj1t5l9c6p4b1a3x";
-        static string yahooAddress = "http://download.finance.yahoo.com/d/quotes.csv?s=";
+        static string yahooAddress = ConfigurationManager.AppSettings["QuoteAddress"];
 
         string symbol;
         string fullName;

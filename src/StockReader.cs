@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Configuration;
 using System.Threading;
 using System.Windows.Threading;
 
@@ -74,7 +75,8 @@ namespace RealtimeStockReader
         {
             try
             {
-                TcpClient tc = new TcpClient("www.google.com", 80);
+                Uri quoteAddress = new Uri(ConfigurationManager.AppSettings["QuoteAddress"]);
+                TcpClient tc = new TcpClient(quoteAddress.Host, quoteAddress.Port);
                 tc.Close();
                 return true;
             }
