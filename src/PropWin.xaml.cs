@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -50,7 +51,7 @@ namespace RealtimeStockReader
                 {
                     try
                     {
-                        txtPricePerShare.Text = txtPricePerShare.Text.Replace('.', ',');
+                        txtPricePerShare.Text = txtPricePerShare.Text.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
 
                         stockBeingAdded.Amount = int.Parse(txtAmount.Text);
 
@@ -66,7 +67,7 @@ namespace RealtimeStockReader
                 {
                     try
                     { 
-                        stockBeingAdded.AlertUnder = decimal.Parse(txtAlertUnder.Text.Replace('.',','));
+                        stockBeingAdded.AlertUnder = decimal.Parse(txtAlertUnder.Text.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
                     }
                     catch (Exception)
                     {
@@ -77,7 +78,7 @@ namespace RealtimeStockReader
                 {
                     try
                     {
-                        stockBeingAdded.AlertOver = decimal.Parse(txtAlertOver.Text.Replace('.', ','));
+                        stockBeingAdded.AlertOver = decimal.Parse(txtAlertOver.Text.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
                     }
                     catch (Exception)
                     {

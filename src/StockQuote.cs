@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.ComponentModel;
 using System.Configuration;
+using System.Globalization;
 
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Speech.Synthesis;
@@ -280,7 +281,7 @@ namespace RealtimeStockReader
                 Volume = 0;
             }
 
-            averageDailyVolume = int.Parse(splitees[14]);
+            int.TryParse(splitees[14], out averageDailyVolume);
 
             DayRange = splitees[15].Substring(1, splitees[15].Length - 2);
             YearRange = splitees[16].Substring(1, splitees[16].Length - 2);
@@ -338,7 +339,7 @@ namespace RealtimeStockReader
         private decimal ParseDecimal(string value)
         {
             decimal tempDecVal;
-            decimal.TryParse(value.Replace('.',','), out tempDecVal);
+            decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tempDecVal);
             return decimal.Round(tempDecVal, 2);
         }
 

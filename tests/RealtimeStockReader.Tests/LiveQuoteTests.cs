@@ -17,8 +17,8 @@ namespace RealtimeStockReader.Tests
 
         public LiveQuoteTests()
         {
-            // The program parses numbers as a culture with ',' for decimals does.
-            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("da-DK");
+            // A culture with '.' for decimals, as the quote server sends them.
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("en-US");
             Directory.CreateDirectory(dataHome);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(dataHome, "data"));
             quoteFile = Path.Combine(dataHome, "quotes.txt");
@@ -37,7 +37,7 @@ namespace RealtimeStockReader.Tests
         {
             File.WriteAllLines(quoteFile, new[]
             {
-                "ABC;ABC Corp;NYSE;100.00;100.50;99.00;102.00;" + abcLastPrice + ";1000;2000;80.00;120.00;5.00;1.00",
+                "ABC;ABC Corp;NYSE;100.00;100.50;99.00;102.00;" + abcLastPrice + ";1000;N/A;80.00;120.00;5.00;1.00",
                 "XYZ;XYZ Inc;NasdaqNM;50.00;49.00;47.00;50.50;48.00;500;600;40.00;60.00;2.00;0.00"
             });
         }
@@ -116,7 +116,7 @@ namespace RealtimeStockReader.Tests
                 Console.SetOut(console);
             }
 
-            Assert.Equal(new[] { "\"ABC Corp\" just reached 101,50", "\"XYZ Inc\" just fail to 48,00" },
+            Assert.Equal(new[] { "\"ABC Corp\" just reached 101.50", "\"XYZ Inc\" just fail to 48.00" },
                 spoken.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
         }
 
