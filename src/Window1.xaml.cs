@@ -13,7 +13,7 @@ using System.Speech.Synthesis;
 namespace RealtimeStockReader
 {
     /// <summary>
-    /// Interaction logic for Window1.xaml
+    /// Interaction logic for StockReaderApplication.xaml
     /// </summary>
     public partial class Window1 : Window
     {
