@@ -43,7 +43,7 @@ namespace RealtimeStockReader
 
                 using (FileStream readFs = new FileStream(appPath, FileMode.Open, FileAccess.Read))
                 {
-                    System.Runtime.Serialization.Formatters.Binary.BinaryFormatter deserializer = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                    BinaryFormatter deserializer = new BinaryFormatter();
                     deserializer.Binder = new StockListBinder();
 
                     List<StockQuote> tempStocksListLoaded = (List<StockQuote>)deserializer.Deserialize(readFs);

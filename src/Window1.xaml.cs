@@ -101,8 +101,8 @@ namespace RealtimeStockReader
             using (FileStream fileStream = new FileStream(progDir, FileMode.OpenOrCreate, FileAccess.Write))
             {
                 BinaryFormatter formatter = new BinaryFormatter();
-                List<StockQuote> stocks = new List<StockQuote>((IEnumerable<StockQuote>)StockReader.stocks);
-                stocks.ForEach(delegate(StockQuote Quote){ Quote.RemoveEvents();});
+                List<StockQuote> stocks = new List<StockQuote>(StockReader.stocks);
+                stocks.ForEach(delegate(StockQuote quote){ quote.RemoveEvents();});
                 formatter.Serialize(fileStream, stocks);
             }
         }
