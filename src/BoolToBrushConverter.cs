@@ -8,9 +8,9 @@ namespace RealtimeStockReader
     {
         public object Convert(object value, Type typeTarget, object param, System.Globalization.CultureInfo culture)
         {
-            bool rowOrder = (bool)value;
+            bool downwards = (bool)value;
 
-            if (rowOrder)
+            if (downwards)
             {
                 return new SolidColorBrush(Color.FromRgb(200, 0, 0));
             }

@@ -136,19 +136,19 @@ namespace RealtimeStockReader
 
             if (fElement != null)
             {
-                TextBlock fInfo = ((StackPanel)fElement.Parent).FindName("symname") as TextBlock; 
+                TextBlock symnameBlock = ((StackPanel)fElement.Parent).FindName("symname") as TextBlock; 
 
-                if (fInfo != null)
+                if (symnameBlock != null)
                 {
-                    String theString = fInfo.Text;
+                    String symname = symnameBlock.Text;
 
-                    if (theString.Length > 0)
+                    if (symname.Length > 0)
                     {
                         StockQuote toBeRemoved = null;
 
                         foreach (StockQuote stock in StockReader.stocks)
                         {
-                            if (stock.Symbol == theString)
+                            if (stock.Symbol == symname)
                             {
                                 toBeRemoved = stock;
                                 break;

@@ -32,16 +32,16 @@ namespace RealtimeStockReader
         {
             stocks = new ObservableCollection<StockQuote>();
 
-            string appPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            appPath += "\\stockreader.data";
+            string dataFilePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            dataFilePath += "\\stockreader.data";
 
 
             //Read settings
             stocks = new ObservableCollection<StockQuote>();
-            if (File.Exists(appPath))
+            if (File.Exists(dataFilePath))
             {
 
-                using (FileStream readFs = new FileStream(appPath, FileMode.Open, FileAccess.Read))
+                using (FileStream readFs = new FileStream(dataFilePath, FileMode.Open, FileAccess.Read))
                 {
                     BinaryFormatter deserializer = new BinaryFormatter();
                     deserializer.Binder = new StockListBinder();

@@ -97,8 +97,8 @@ namespace RealtimeStockReader
         {
             propertyWindow.Close();
             // save data for later
-            string progDir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\stockreader.data";
-            using (FileStream fileStream = new FileStream(progDir, FileMode.OpenOrCreate, FileAccess.Write))
+            string dataFilePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\stockreader.data";
+            using (FileStream fileStream = new FileStream(dataFilePath, FileMode.OpenOrCreate, FileAccess.Write))
             {
                 BinaryFormatter formatter = new BinaryFormatter();
                 List<StockQuote> stocks = new List<StockQuote>(StockReader.stocks);
